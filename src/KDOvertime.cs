@@ -6,6 +6,7 @@ using System.IO;
 using System.Reflection;
 using System.Media;
 using System.Windows.Forms;
+using System.Xml.Linq;
 
 public sealed partial class MainForm : Form
 {
@@ -292,6 +293,33 @@ public sealed partial class MainForm : Form
 		data.Save(getSettingsFilePath());
 	}
 
+	private void loadSettingsAndHistory()
+	{
+		if (!File.Exists(getSettingsFilePath()))
+			return;
+		var data = XElement.Load(getSettingsFilePath());
+		play = (bool)data.Attribute("Volume");
+		var folder = (string)data.Attribute("SoundFolder");
+		if (folder.Length > 0)
+			soundFolder = folder;
+		soundIndex = (int)data.Attribute("SoundIndex");
+		var location = ((string)data.Attribute("Location")).Split(',');
+		Location = new Point(int.Parse(location[0]), int.Parse(location[1]));
+		lock (timers) {
+			foreach (var record in data.Element("History").Elements()) {
+				timers.Add(TrialState.FromRecord(record));
+			}
+		}
+		loadCategories();
+		SetBlinkerIcon();
+	}
+
+	private void cleanupOnClose()
+	{
+		player.Stop();
+		player.Dispose();
+	}
+
 	private void unpin()
 	{
 		if (currentTimer != null) {
@@ -426,7 +454,7 @@ public sealed partial class MainForm : Form
 	}
 	private void frmMain_Load(object sender, EventArgs e)
 	{
-		soundFolder = currentAssemblyPath();
+		soundFolder = Path.GetDirectoryName(currentAssemblyPath());
 		loadSettingsAndHistory();
 		unpin();
 	}
@@ -514,7 +542,12 @@ public sealed partial class MainForm : Form
 	}
 	private void imgGitHub_Click(object sender, EventArgs e)
 	{
-		var result = Process.Start("https://downloads.example/overtime/releases");
+		try {
+			var result = Process.Start("https://downloads.example/overtime/releases");
+		}
+		catch (System.ComponentModel.Win32Exception) {
+			Process.Start("xdg-open", "https://downloads.example/overtime/releases");
+		}
 	}
 
 	private void imgBlink_Click(object sender, EventArgs e)

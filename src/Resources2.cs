@@ -1,0 +1,40 @@
+using System.Drawing;
+using System.Resources;
+
+static class Resources2
+{
+	private static readonly ResourceManager resources = new ResourceManager("Overtime.Resources", typeof(Resources2).Assembly);
+
+	public static Icon GetIconPrimary()
+	{
+		return (Icon)resources.GetObject("IconPrimary");
+	}
+	public static Icon GetIconSecondary()
+	{
+		return (Icon)resources.GetObject("IconSecondary");
+	}
+	public static Icon GetIconThird()
+	{
+		return (Icon)resources.GetObject("IconThird");
+	}
+	public static Icon GetIconFourth()
+	{
+		return (Icon)resources.GetObject("IconFourth");
+	}
+	public static Icon GetIconFifth()
+	{
+		return (Icon)resources.GetObject("IconFifth");
+	}
+	public static Icon GetIconSixth()
+	{
+		return (Icon)resources.GetObject("IconSixth");
+	}
+	public static Bitmap GetBitmapFirst()
+	{
+		return (Bitmap)resources.GetObject("BitmapFirst");
+	}
+	public static Bitmap GetBitmapSecond()
+	{
+		return (Bitmap)resources.GetObject("BitmapSecond");
+	}
+}
