@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
-using System.Xml.Linq;
 using Xunit;
 
 public class JobTests : Ui
@@ -14,6 +13,7 @@ public class JobTests : Ui
 	public void StartShowsAboutThenTheBlinkingMainWindow()
 	{
 		string about = null, title = null, time = null;
+		var images = 0;
 		var colors = new Color[2];
 		var timer = new System.Windows.Forms.Timer { Interval = 100 };
 		timer.Tick += (s, e) => {
@@ -27,6 +27,7 @@ public class JobTests : Ui
 			else if (main != null) {
 				timer.Stop();
 				title = main.Text;
+				images = main.Controls.OfType<PictureBox>().Count(p => p.Image != null);
 				Tick(main);
 				time = Get<Label>(main, "lblTime").Text;
 				colors[0] = main.BackColor;
@@ -40,8 +41,10 @@ public class JobTests : Ui
 
 		Assert.Equal("About Overtime|Overtime 1.0|This copy is not licensed.", about);
 		Assert.Equal("Overtime 1.0", title);
+		Assert.Equal(4, images);
 		Assert.Equal("00:00", time);
-		Assert.Equal(new[] { Color.Gold, Color.Red }, colors.OrderByDescending(c => c.G).ToArray());
+		Assert.Contains(Color.Gold, colors);
+		Assert.Contains(Color.Red, colors);
 	}
 
 	[Fact]
@@ -110,11 +113,7 @@ public class JobTests : Ui
 	[Fact]
 	public void TheLabelsShowEarningsOrElapsedTime()
 	{
-		new XElement("Settings", new XAttribute("Volume", false), new XAttribute("SoundFolder", ""), new XAttribute("SoundIndex", 0), new XAttribute("Location", "10,20"),
-			new XElement("History",
-				new XElement("Timer", new XAttribute("Name", "Paid"), new XAttribute("Code", "30 €"), new XAttribute("Seconds", 1800)),
-				new XElement("Timer", new XAttribute("Name", "Long"), new XAttribute("Code", ""), new XAttribute("Seconds", 3723)),
-				new XElement("Timer", new XAttribute("Name", "Short"), new XAttribute("Code", ""), new XAttribute("Seconds", 65)))).Save(DataFile);
+		SaveSettings("", Record("Paid", "30 €", 1800), Record("Long", "", 3723), Record("Short", "", 65));
 		using (var form = Show()) {
 			var combo = Get<ComboBox>(form, "txtCategory");
 			var shown = new[] { 0, 1, 2 }.Select(i => {
@@ -178,7 +177,7 @@ public class JobTests : Ui
 		var sounds = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "overtime-alarm"));
 		foreach (var name in new[] { "a.wav", "b.wav" })
 			File.WriteAllBytes(Path.Combine(sounds.FullName, name), new byte[0]);
-		new XElement("Settings", new XAttribute("Volume", false), new XAttribute("SoundFolder", sounds.FullName), new XAttribute("SoundIndex", 0), new XAttribute("Location", "10,20"), new XElement("History")).Save(DataFile);
+		SaveSettings(sounds.FullName);
 		using (var form = Show()) {
 			var player = (System.Media.SoundPlayer)Field(form, "player");
 			var first = Directory.GetFiles(sounds.FullName, "*.wav")[0];

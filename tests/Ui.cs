@@ -72,6 +72,16 @@ public abstract class Ui : IDisposable
 		timer.Start();
 	}
 
+	protected static XElement Record(string name, string code, int seconds)
+	{
+		return new XElement("Timer", new XAttribute("Name", name), new XAttribute("Code", code), new XAttribute("Seconds", seconds));
+	}
+
+	protected static void SaveSettings(string soundFolder, params XElement[] records)
+	{
+		new XElement("Settings", new XAttribute("Volume", false), new XAttribute("SoundFolder", soundFolder), new XAttribute("SoundIndex", 0), new XAttribute("Location", "10,20"), new XElement("History", records)).Save(DataFile);
+	}
+
 	protected static XElement Saved()
 	{
 		return XElement.Load(DataFile);
