@@ -277,17 +277,17 @@ public sealed partial class MainForm : Form
 
 	private void saveSettingsAndHistory()
 	{
-		var listOfTimersData = new XmlElementWrapper("History", new XmlDocumentBase[0]);
+		var listOfTimersData = new XElement("History");
 		foreach (var t in timers) {
-			listOfTimersData.AddChild(t.ToRecord());
+			listOfTimersData.Add(t.ToRecord());
 		}
 
-		var data = new XmlElementWrapper("Settings", new XmlDocumentBase[] {
-					new XmlAttributeNode("Volume", play),
-					new XmlAttributeNode("SoundFolder", soundFolder ?? string.Empty),
-					new XmlAttributeNode("SoundIndex", soundIndex),
-					new XmlAttributeNode("Date", DateTime.Now.ToShortDateString()),
-					new XmlAttributeNode("Location", Location.X.ToString() + "," + Location.Y.ToString()),
+		var data = new XElement("Settings", new XObject[] {
+					new XAttribute("Volume", play),
+					new XAttribute("SoundFolder", soundFolder ?? string.Empty),
+					new XAttribute("SoundIndex", soundIndex),
+					new XAttribute("Date", DateTime.Now.ToShortDateString()),
+					new XAttribute("Location", Location.X.ToString() + "," + Location.Y.ToString()),
 					listOfTimersData
 				});
 		data.Save(getSettingsFilePath());

@@ -19,12 +19,12 @@ public sealed class TrialState
 		return t;
 	}
 
-	public XmlDocumentBase ToRecord()
+	public XElement ToRecord()
 	{
-		return new XmlElementWrapper("Timer", new XmlDocumentBase[] {
-			new XmlAttributeNode("Name", owner),
-			new XmlAttributeNode("Code", code),
-			new XmlAttributeNode("Seconds", GetElapsedSeconds())
+		return new XElement("Timer", new XObject[] {
+			new XAttribute("Name", owner),
+			new XAttribute("Code", code),
+			new XAttribute("Seconds", GetElapsedSeconds())
 		});
 	}
 
