@@ -25,7 +25,7 @@ public sealed partial class MainForm : Form
 
 	private readonly List<TrialState> timers = new List<TrialState>();
 	private TrialState currentTimer = null;
-	private Icon[] icons = new Icon[] { Resources2.GetIconPrimary(), Resources2.GetIconSecondary(), Resources2.GetIconThird(), Resources2.GetIconFourth(), Resources2.GetIconFifth(), Resources2.GetIconSixth() };
+	private Icon[] icons = new Icon[] { Resources.GetIconPrimary(), Resources.GetIconSecondary(), Resources.GetIconThird(), Resources.GetIconFourth(), Resources.GetIconFifth(), Resources.GetIconSixth() };
 	private bool mouseInside;
 	private DateTime clickedTime = DateTime.Now;
 	private readonly SoundPlayer player = new SoundPlayer();
@@ -185,7 +185,7 @@ public sealed partial class MainForm : Form
 		// imgBlink
 		// 
 		this.imgBlink.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-		this.imgBlink.Image = (Image)Resources2.GetBitmapSecond();
+		this.imgBlink.Image = (Image)Resources.GetBitmapSecond();
 		this.imgBlink.Location = new Point(284, 50);
 		this.imgBlink.Name = ResourceStrings.LookupString(34877729);
 		this.imgBlink.Size = new Size(20, 20);
@@ -476,7 +476,7 @@ public sealed partial class MainForm : Form
 	}
 	private void SetBlinkerIcon()
 	{
-		imgBlink.Image = (Image)(play ? Resources2.GetBitmapFirst() : Resources2.GetBitmapSecond());
+		imgBlink.Image = (Image)(play ? Resources.GetBitmapFirst() : Resources.GetBitmapSecond());
 	}
 	#endregion
 	#region UI Callbacks

@@ -1,9 +1,9 @@
 using System.Drawing;
 using System.Resources;
 
-static class Resources2
+static class Resources
 {
-	private static readonly ResourceManager resources = new ResourceManager("Overtime.Resources", typeof(Resources2).Assembly);
+	private static readonly ResourceManager resources = new ResourceManager("Overtime.Resources", typeof(Resources).Assembly);
 
 	public static Icon GetIconPrimary()
 	{
