@@ -27,9 +27,9 @@ public sealed partial class MainForm : Form
 	private TrialState currentTimer = null;
 	private Icon[] icons = new Icon[] { Resources.GetIconPrimary(), Resources.GetIconSecondary(), Resources.GetIconThird(), Resources.GetIconFourth(), Resources.GetIconFifth(), Resources.GetIconSixth() };
 	private bool mouseInside;
-	private DateTime clickedTime = DateTime.Now;
+	private DateTime mouseLeaveTime = DateTime.Now;
 	private readonly SoundPlayer player = new SoundPlayer();
-	private bool isFontOn = false;
+	private bool isSoundPlaying = false;
 	private bool showOverlay;
 	private bool blink = true;
 	private DateTime lastAutoload = DateTime.Now;
@@ -117,7 +117,7 @@ public sealed partial class MainForm : Form
 		this.lblTime.TabIndex = 3;
 		this.lblTime.TextAlign = ContentAlignment.TopCenter;
 		this.lblTime.MouseLeave += new EventHandler(this.frmMain_MouseLeave);
-		this.lblTime.Click += new EventHandler(this.addDelayNote);
+		this.lblTime.Click += new EventHandler(this.frmMain_Click);
 		this.lblTime.MouseEnter += new EventHandler(this.frmMain_MouseEnter);
 		// 
 		// tmrTick
@@ -135,7 +135,7 @@ public sealed partial class MainForm : Form
 		this.lblTotal.TabIndex = 5;
 		this.lblTotal.Text = ResourceStrings.LookupString(34878059);
 		this.lblTotal.MouseLeave += new EventHandler(this.frmMain_MouseLeave);
-		this.lblTotal.Click += new EventHandler(this.addDelayNote);
+		this.lblTotal.Click += new EventHandler(this.frmMain_Click);
 		this.lblTotal.MouseEnter += new EventHandler(this.frmMain_MouseEnter);
 		// 
 		// lblElapsed
@@ -146,7 +146,7 @@ public sealed partial class MainForm : Form
 		this.lblElapsed.TabIndex = 6;
 		this.lblElapsed.Text = ResourceStrings.LookupString(34878059);
 		this.lblElapsed.MouseLeave += new EventHandler(this.frmMain_MouseLeave);
-		this.lblElapsed.Click += new EventHandler(this.addDelayNote);
+		this.lblElapsed.Click += new EventHandler(this.frmMain_Click);
 		this.lblElapsed.MouseEnter += new EventHandler(this.frmMain_MouseEnter);
 		// 
 		// btnSoundFolder
@@ -169,7 +169,7 @@ public sealed partial class MainForm : Form
 		this.imgErase.Size = new Size(20, 20);
 		this.imgErase.TabIndex = 8;
 		this.imgErase.TabStop = false;
-		this.imgErase.Click += new EventHandler(this.lblEraseAll_Click);
+		this.imgErase.Click += new EventHandler(this.imgErase_Click);
 		// 
 		// imgGitHub
 		// 
@@ -219,7 +219,7 @@ public sealed partial class MainForm : Form
 		this.TopMost = true;
 		this.Load += new EventHandler(this.frmMain_Load);
 		this.MouseEnter += new EventHandler(this.frmMain_MouseEnter);
-		this.Click += new EventHandler(this.addDelayNote);
+		this.Click += new EventHandler(this.frmMain_Click);
 		this.MouseLeave += new EventHandler(this.frmMain_MouseLeave);
 		this.FormClosing += new FormClosingEventHandler(this.frmMain_FormClosing);
 		this.MouseMove += new MouseEventHandler(this.frmMain_MouseMove);
@@ -320,7 +320,7 @@ public sealed partial class MainForm : Form
 		player.Dispose();
 	}
 
-	private void unpin()
+	private void pauseCurrentTimer()
 	{
 		if (currentTimer != null) {
 			currentTimer.SetActive(false);
@@ -348,7 +348,7 @@ public sealed partial class MainForm : Form
 
 	private void selectTimer()
 	{
-		unpin();
+		pauseCurrentTimer();
 		currentTimer = findTimer(txtCategory.Text);
 		if (currentTimer != null) {
 			txtName.Text = currentTimer.GetCode();
@@ -356,7 +356,7 @@ public sealed partial class MainForm : Form
 		}
 	}
 
-	private void addDelayNote(object sender, EventArgs e)
+	private void frmMain_Click(object sender, EventArgs e)
 	{
 		if (currentTimer == null && txtCategory.Text.Trim().Length > 0) {
 
@@ -385,7 +385,7 @@ public sealed partial class MainForm : Form
 			}
 		}
 	}
-	private bool isWindowInside()
+	private bool isTimerRunning()
 	{
 		if (currentTimer == null) {
 			return false;
@@ -394,10 +394,10 @@ public sealed partial class MainForm : Form
 	}
 	private void animateBlinkingBackground()
 	{
-		this.BackColor = ((isWindowInside()) ? Color.White : (blink ? Color.Gold : Color.Red));
+		this.BackColor = ((isTimerRunning()) ? Color.White : (blink ? Color.Gold : Color.Red));
 		blink = !blink;
-		if (!isWindowInside()) {
-			if (!isFontOn) {
+		if (!isTimerRunning()) {
+			if (!isSoundPlaying) {
 				if (LicenseManager.IsLicensed() && showOverlay && play) {
 					new ScreenOverlayForm().Show();
 					showOverlay = false;
@@ -405,7 +405,7 @@ public sealed partial class MainForm : Form
 				try {
 					player.SoundLocation = FindNextSound(soundFolder);
 					player.PlayLooping();
-					isFontOn = true;
+					isSoundPlaying = true;
 				}
 				catch {
 				}
@@ -413,7 +413,7 @@ public sealed partial class MainForm : Form
 		}
 		else {
 			player.Stop();
-			isFontOn = false;
+			isSoundPlaying = false;
 			showOverlay = true;
 		}
 	}
@@ -443,7 +443,7 @@ public sealed partial class MainForm : Form
 			}
 			lblTime.Text = text;
 		}
-		if (!mouseInside && isWindowInside()) {
+		if (!mouseInside && isTimerRunning()) {
 			if (Opacity > 0.25)
 				Opacity -= 0.05;
 		}
@@ -456,17 +456,17 @@ public sealed partial class MainForm : Form
 	{
 		soundFolder = Path.GetDirectoryName(currentAssemblyPath());
 		loadSettingsAndHistory();
-		unpin();
+		pauseCurrentTimer();
 	}
 	private void frmMain_FormClosing(object sender, FormClosingEventArgs e)
 	{
-		if (isWindowInside()) {
+		if (isTimerRunning()) {
 			currentTimer.SetActive(false);
 		}
 		saveSettingsAndHistory();
 		cleanupOnClose();
 	}
-	private string leftPad(string str, int size)
+	private string rightPad(string str, int size)
 	{
 		var result = str;
 		while (result.Length < size) {
@@ -492,14 +492,14 @@ public sealed partial class MainForm : Form
 	private void frmMain_MouseLeave(object sender, EventArgs e)
 	{
 		mouseInside = false;
-		clickedTime = DateTime.Now;
+		mouseLeaveTime = DateTime.Now;
 	}
-	private void lblEraseAll_Click(object sender, EventArgs e)
+	private void imgErase_Click(object sender, EventArgs e)
 	{
 		if (System.Windows.Forms.MessageBox.Show("Is there anything else you could have done than go and erase something that must have taken you hours to get done? I don't understand your thinking :-( Are you really going to erase this?", "You Know It.... ", MessageBoxButtons.YesNo) == DialogResult.Yes) {
 			var t = findTimer(txtCategory.Text.Trim());
 			if (t != null) {
-				unpin();
+				pauseCurrentTimer();
 				lock (timers) {
 					timers.Remove(t);
 					loadCategories();
