@@ -269,7 +269,7 @@ public sealed partial class MainForm : Form
 	private TrialState findTimer(string name)
 	{
 		foreach (var t in timers) {
-			if (t.GetOwner().Trim() == name.Trim())
+			if (t.GetName().Trim() == name.Trim())
 				return t;
 		}
 		return null;
@@ -343,7 +343,7 @@ public sealed partial class MainForm : Form
 	private void txtName_TextChanged(object sender, EventArgs e)
 	{
 		if (currentTimer != null)
-			currentTimer.SetCode(txtName.Text);
+			currentTimer.SetRate(txtName.Text);
 	}
 
 	private void selectTimer()
@@ -351,7 +351,7 @@ public sealed partial class MainForm : Form
 		pauseCurrentTimer();
 		currentTimer = findTimer(txtCategory.Text);
 		if (currentTimer != null) {
-			txtName.Text = currentTimer.GetCode();
+			txtName.Text = currentTimer.GetRate();
 			Icon = icons[(timers.IndexOf(currentTimer)) % icons.Length];
 		}
 	}
@@ -361,8 +361,8 @@ public sealed partial class MainForm : Form
 		if (currentTimer == null && txtCategory.Text.Trim().Length > 0) {
 
 			var t = new TrialState();
-			t.SetCode(txtName.Text);
-			t.SetOwner(txtCategory.Text);
+			t.SetRate(txtName.Text);
+			t.SetName(txtCategory.Text);
 
 			lock (timers) {
 				timers.Add(t);
@@ -423,7 +423,7 @@ public sealed partial class MainForm : Form
 			string text;
 			if (currentTimer != null) {
 				if (currentTimer.GetAmount() != 0m) {
-					text = currentTimer.GetHoursUsed().ToString(ResourceStrings.LookupString(34877443)) + ResourceStrings.LookupString(34877794) + currentTimer.ReadCodeText();
+					text = currentTimer.GetEarnings().ToString(ResourceStrings.LookupString(34877443)) + ResourceStrings.LookupString(34877794) + currentTimer.GetRateUnit();
 					lblElapsed.Text = TimeSpan.FromSeconds((double)currentTimer.GetElapsedSeconds()).ToString();
 				}
 				else {

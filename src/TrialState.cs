@@ -5,16 +5,16 @@ using System.Xml.Linq;
 
 public sealed class TrialState
 {
-	private string owner = string.Empty;
-	private string code = string.Empty;
+	private string name = string.Empty;
+	private string rate = string.Empty;
 	private TimeSpan elapsed;
 	private DateTime? runningSince;
 
 	public static TrialState FromRecord(XElement record)
 	{
 		var t = new TrialState();
-		t.SetOwner((string)record.Attribute("Name"));
-		t.SetCode((string)record.Attribute("Code"));
+		t.SetName((string)record.Attribute("Name"));
+		t.SetRate((string)record.Attribute("Code"));
 		t.elapsed = TimeSpan.FromSeconds((int)record.Attribute("Seconds"));
 		return t;
 	}
@@ -22,45 +22,45 @@ public sealed class TrialState
 	public XElement ToRecord()
 	{
 		return new XElement("Timer", new XObject[] {
-			new XAttribute("Name", owner),
-			new XAttribute("Code", code),
+			new XAttribute("Name", name),
+			new XAttribute("Code", rate),
 			new XAttribute("Seconds", GetElapsedSeconds())
 		});
 	}
 
-	public void SetOwner(string name)
+	public void SetName(string name)
 	{
-		owner = name;
+		this.name = name;
 	}
-	public string GetOwner()
+	public string GetName()
 	{
-		return owner;
+		return name;
 	}
 	public override string ToString()
 	{
-		return owner;
+		return name;
 	}
-	public void SetCode(string rate)
+	public void SetRate(string rate)
 	{
-		code = rate;
+		this.rate = rate;
 	}
-	public string GetCode()
+	public string GetRate()
 	{
-		return code;
+		return rate;
 	}
 
 	private Match amountMatch()
 	{
-		return Regex.Match(code, @"^\s*\d+(" + Regex.Escape(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator) + @"\d+)?");
+		return Regex.Match(rate, @"^\s*\d+(" + Regex.Escape(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator) + @"\d+)?");
 	}
 	public decimal GetAmount()
 	{
 		var amount = amountMatch();
 		return amount.Success ? decimal.Parse(amount.Value, NumberStyles.Number, CultureInfo.CurrentCulture) : 0m;
 	}
-	public string ReadCodeText()
+	public string GetRateUnit()
 	{
-		return code.Substring(amountMatch().Length).Trim();
+		return rate.Substring(amountMatch().Length).Trim();
 	}
 
 	public void SetActive(bool active)
@@ -84,7 +84,7 @@ public sealed class TrialState
 		var total = IsActive() ? elapsed + (DateTime.UtcNow - runningSince.Value) : elapsed;
 		return (int)total.TotalSeconds;
 	}
-	public decimal GetHoursUsed()
+	public decimal GetEarnings()
 	{
 		return GetElapsedSeconds() * GetAmount() / 3600m;
 	}

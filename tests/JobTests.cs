@@ -205,7 +205,7 @@ public class JobTests : Ui
 
 			Answer(box => box.DialogResult = DialogResult.Yes);
 			Raise(Get<PictureBox>(form, "imgErase"), "OnClick");
-			Assert.Equal("Beta", combo.Items.Cast<TrialState>().Single().GetOwner());
+			Assert.Equal("Beta", combo.Items.Cast<TrialState>().Single().GetName());
 		}
 	}
 
@@ -259,8 +259,8 @@ public class JobTests : Ui
 
 		using (var form = Show()) {
 			var tasks = Get<ComboBox>(form, "txtCategory").Items.Cast<TrialState>().ToList();
-			Assert.Equal(new[] { "Alpha", "Beta" }, tasks.Select(t => t.GetOwner()));
-			Assert.Equal(new[] { "30 €", "" }, tasks.Select(t => t.GetCode()));
+			Assert.Equal(new[] { "Alpha", "Beta" }, tasks.Select(t => t.GetName()));
+			Assert.Equal(new[] { "30 €", "" }, tasks.Select(t => t.GetRate()));
 			Assert.Equal(new[] { seconds, 0 }, tasks.Select(t => t.GetElapsedSeconds()));
 			Assert.True(tasks.All(t => !t.IsActive()));
 			Assert.Equal(new Point(40, 50), form.Location);

@@ -12,8 +12,8 @@ public class TrialStateTests
 		var read = new string[cases.Length];
 		for (var i = 0; i < cases.Length; i++) {
 			var t = new TrialState();
-			t.SetCode(cases[i]);
-			read[i] = t.GetAmount().ToString(CultureInfo.InvariantCulture) + "|" + t.ReadCodeText();
+			t.SetRate(cases[i]);
+			read[i] = t.GetAmount().ToString(CultureInfo.InvariantCulture) + "|" + t.GetRateUnit();
 		}
 		Assert.Equal(new[] { "30|€", "30|", "12.5|$", "0|€ 30", "0|" }, read);
 	}
@@ -22,7 +22,7 @@ public class TrialStateTests
 	public void ElapsedTimeAddsUpOverAllRunsAndEarnsAtTheRate()
 	{
 		var t = new TrialState();
-		t.SetCode("3600");
+		t.SetRate("3600");
 		t.SetActive(true);
 		Thread.Sleep(600);
 		t.SetActive(false);
@@ -35,6 +35,6 @@ public class TrialStateTests
 		Assert.Equal(1, t.GetElapsedSeconds());
 		t.SetActive(false);
 		Assert.Equal(1, t.GetElapsedSeconds());
-		Assert.Equal(1m, t.GetHoursUsed());
+		Assert.Equal(1m, t.GetEarnings());
 	}
 }
