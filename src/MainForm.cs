@@ -185,7 +185,7 @@ public sealed partial class MainForm : Form
 		// imgBlink
 		// 
 		this.imgBlink.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-		this.imgBlink.Image = (Image)Resources.GetBitmapSecond();
+		this.imgBlink.Image = (Image)Resources.GetVolumeOffBitmap();
 		this.imgBlink.Location = new Point(284, 50);
 		this.imgBlink.Name = ResourceStrings.LookupString(34877729);
 		this.imgBlink.Size = new Size(20, 20);
@@ -476,7 +476,7 @@ public sealed partial class MainForm : Form
 	}
 	private void SetBlinkerIcon()
 	{
-		imgBlink.Image = (Image)(play ? Resources.GetBitmapFirst() : Resources.GetBitmapSecond());
+		imgBlink.Image = (Image)(play ? Resources.GetVolumeOnBitmap() : Resources.GetVolumeOffBitmap());
 	}
 	#endregion
 	#region UI Callbacks

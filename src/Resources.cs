@@ -29,12 +29,12 @@ static class Resources
 	{
 		return (Icon)resources.GetObject("IconSixth");
 	}
-	public static Bitmap GetBitmapFirst()
+	public static Bitmap GetVolumeOnBitmap()
 	{
-		return (Bitmap)resources.GetObject("BitmapFirst");
+		return (Bitmap)resources.GetObject("VolumeOn");
 	}
-	public static Bitmap GetBitmapSecond()
+	public static Bitmap GetVolumeOffBitmap()
 	{
-		return (Bitmap)resources.GetObject("BitmapSecond");
+		return (Bitmap)resources.GetObject("VolumeOff");
 	}
 }
