@@ -185,7 +185,7 @@ public sealed partial class MainForm : Form
 		// imgBlink
 		// 
 		this.imgBlink.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-		this.imgBlink.Image = (Image)Resources.GetVolumeOffBitmap();
+		this.imgBlink.Image = Resources.GetVolumeOffBitmap();
 		this.imgBlink.Location = new Point(284, 50);
 		this.imgBlink.Name = ResourceStrings.LookupString(34877729);
 		this.imgBlink.Size = new Size(20, 20);
@@ -424,10 +424,10 @@ public sealed partial class MainForm : Form
 			if (currentTimer != null) {
 				if (currentTimer.GetAmount() != 0m) {
 					text = currentTimer.GetEarnings().ToString(ResourceStrings.LookupString(34877443)) + ResourceStrings.LookupString(34877794) + currentTimer.GetRateUnit();
-					lblElapsed.Text = TimeSpan.FromSeconds((double)currentTimer.GetElapsedSeconds()).ToString();
+					lblElapsed.Text = TimeSpan.FromSeconds(currentTimer.GetElapsedSeconds()).ToString();
 				}
 				else {
-					var span = TimeSpan.FromSeconds((double)currentTimer.GetElapsedSeconds());
+					var span = TimeSpan.FromSeconds(currentTimer.GetElapsedSeconds());
 					var hours = (int)span.TotalHours;
 					text = span.ToString().Substring(hours > 0 ? 0 : 3);
 					lblElapsed.Text = string.Empty;
@@ -436,7 +436,7 @@ public sealed partial class MainForm : Form
 				foreach (var t in timers) {
 					total += t.GetElapsedSeconds();
 				}
-				lblTotal.Text = TimeSpan.FromSeconds((double)total).ToString();
+				lblTotal.Text = TimeSpan.FromSeconds(total).ToString();
 			}
 			else {
 				text = ResourceStrings.LookupString(34877501);
@@ -476,7 +476,7 @@ public sealed partial class MainForm : Form
 	}
 	private void SetBlinkerIcon()
 	{
-		imgBlink.Image = (Image)(play ? Resources.GetVolumeOnBitmap() : Resources.GetVolumeOffBitmap());
+		imgBlink.Image = play ? Resources.GetVolumeOnBitmap() : Resources.GetVolumeOffBitmap();
 	}
 	#endregion
 	#region UI Callbacks
@@ -543,7 +543,7 @@ public sealed partial class MainForm : Form
 	private void imgGitHub_Click(object sender, EventArgs e)
 	{
 		try {
-			var result = Process.Start("https://downloads.example/overtime/releases");
+			Process.Start("https://downloads.example/overtime/releases");
 		}
 		catch (System.ComponentModel.Win32Exception) {
 			Process.Start("xdg-open", "https://downloads.example/overtime/releases");
