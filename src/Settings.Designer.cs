@@ -3,7 +3,7 @@ namespace Overtime.Properties {
     
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "9.0.0.0")]
     internal sealed class Settings : global::System.Configuration.ApplicationSettingsBase {
-        #region Singleton "Power"
+        #region Singleton
 		public Settings() {
         }
         private static Settings defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));

@@ -72,9 +72,9 @@ public abstract class Ui : IDisposable
 		timer.Start();
 	}
 
-	protected static XElement Record(string name, string code, int seconds)
+	protected static XElement Record(string name, string rate, int seconds)
 	{
-		return new XElement("Timer", new XAttribute("Name", name), new XAttribute("Code", code), new XAttribute("Seconds", seconds));
+		return new XElement("Timer", new XAttribute("Name", name), new XAttribute("Code", rate), new XAttribute("Seconds", seconds));
 	}
 
 	protected static void SaveSettings(string soundFolder, params XElement[] records)
